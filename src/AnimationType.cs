@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum AnimationType
+{
+    None,
+    Fade,
+    Scale,
+    Pulse
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ForceTransparentCamera : MonoBehaviour
+{
+    void Awake()
+    {
+        Camera cam = Camera.main != null ? Camera.main : GetComponent<Camera>();
+        if (cam == null) return;
+
+        cam.clearFlags = CameraClearFlags.SolidColor;
+        cam.backgroundColor = new Color(0f, 0f, 0f, 0f); // alpha=0
+    }
+}

@@ -1,0 +1,6 @@
+public enum EscapeAction
+{
+    BackToMenu,
+    QuitGame,
+    DoNothing
+}

@@ -1,0 +1,7 @@
+public interface ITrousDropdownWrapper
+{
+    TrousHole hole { get; set; }
+    int index { get; set; }
+    bool IsCorrect();
+    string GetSelectedValue();
+}

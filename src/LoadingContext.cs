@@ -1,0 +1,8 @@
+public enum LoadingContext
+{
+    General,
+    Game,
+    Map,
+    Video,
+    Menu
+}

@@ -1,0 +1,4 @@
+public static class SegmentSelector
+{
+    public static string SelectedSegmentId;
+}
