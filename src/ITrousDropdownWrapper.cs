@@ -5,3 +5,8 @@ public interface ITrousDropdownWrapper
     bool IsCorrect();
     string GetSelectedValue();
 }
+
+[System.Serializable]
+public class TrousHole
+{
+}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SimpleJSONData
 {
     public SimpleGameConfig gameConfig;
-    public List<SimpleQuestion> questions;
+    public List<QuestionData> questions;
 }
 
 [Serializable]
@@ -18,7 +18,7 @@ public class SimpleGameConfig
     public SimpleAssets assets;
     public SimpleUIConfig uiConfig;
     public SimpleSounds sounds;
-    public SimpleCalculatorConfig calculatorConfig;
+    public CalculatorConfig calculatorConfig;
     public List<SimpleCalculatorButton> calculatorButtons;
 }
 
@@ -49,9 +49,9 @@ public class SimpleSounds
 public class SimpleUIConfig
 {
     public SimpleUIBands bands;
-    public SimpleLEDConfig ledConfig;
-    public SimpleQuestionConfig questionDisplay;
-    public SimpleFeedbackConfig feedbackMessages;
+    public LEDConfig ledConfig;
+    public QuestionDisplayConfig questionDisplay;
+    public FeedbackMessagesConfig feedbackMessages;
 }
 
 [Serializable]

@@ -533,3 +533,8 @@ public class LevelsConfig
     public DialogueConfig dialogueConfig;
     public List<LevelData> levels;
 }
+
+[System.Serializable]
+public class DialogueConfig
+{
+}

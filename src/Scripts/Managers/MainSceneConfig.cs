@@ -29,3 +29,9 @@ public class MainSceneMapEntry {
     public string tooltipText;
     public int sortingOrder;
 }
+
+[Serializable]
+public class Vector2Data {
+    public float x;
+    public float y;
+}

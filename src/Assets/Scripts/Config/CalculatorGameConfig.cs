@@ -55,3 +55,8 @@ public class DialoguesCollection
     public DialogueContent success;
     public DialogueContent fail;
 }
+
+[Serializable]
+public class DialogueContent
+{
+}
