@@ -469,7 +469,7 @@ namespace UnityEngine
                 return;
             }
             Vector2 pos = mouse.position.ReadValue();
-            var data = new PointerEventData(es) { position = pos };
+            var data = new PointerEventData();
             GameObject hit = Raycast(pos);
             GameObject hover = HandlerObject(hit, c => c is IPointerEnterHandler || c is IPointerExitHandler);
             if (hover != es.hovered)
