@@ -117,9 +117,8 @@ public static class Host
         StringBuilder line = new StringBuilder(new string(' ', depth * 2) + obj.name);
         if (transform is RectTransform rect)
         {
-            Vector3[] corners = new Vector3[4];
-            rect.GetWorldCorners(corners);
-            line.Append(Invariant($" [{corners[0].x:0.#},{corners[0].y:0.#} {corners[2].x - corners[0].x:0.#}x{corners[2].y - corners[0].y:0.#}]"));
+            Rect screenRect = ScreenRect(rect);
+            line.Append(Invariant($" [{screenRect.x:0.#},{screenRect.y:0.#} {screenRect.width:0.#}x{screenRect.height:0.#}]"));
         }
         TextMeshProUGUI text = obj.GetComponent<TextMeshProUGUI>();
         if (text != null)
@@ -152,6 +151,16 @@ public static class Host
         {
             DumpObject(transform.GetChild(i), depth + 1, output);
         }
+    }
+
+    /// <summary>
+    /// Rectangle occupé à l'écran (pixels, origine en bas à gauche)
+    /// </summary>
+    public static Rect ScreenRect(RectTransform rect)
+    {
+        Vector3[] corners = new Vector3[4];
+        rect.GetWorldCorners(corners);
+        return new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
     }
 
     private static void PressForOneFrame(ButtonControl control)

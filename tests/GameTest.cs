@@ -78,9 +78,7 @@ public abstract class GameTest : IDisposable
 
     protected static Rect ScreenRect(Component component)
     {
-        Vector3[] corners = new Vector3[4];
-        ((RectTransform)component.transform).GetWorldCorners(corners);
-        return new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
+        return Host.ScreenRect((RectTransform)component.transform);
     }
 
     protected static T[] All<T>() where T : UnityEngine.Object
