@@ -34,11 +34,24 @@ public class PlayerTests : GameTest
         Host.Click(960, 100);
         Assert.NotNull(GameObject.Find("Crosshair"));
         Assert.False(Cursor.visible);
+
+        Screen.SetResolution(960, 540, false);
+        Host.Move(500, 100);
+        Host.Wait(0.5f);
+        Assert.Equal(Centered(500, 100, 18, 18), ScreenRect("Crosshair"));
+        Get<Canvas>("Canvas").renderMode = RenderMode.ScreenSpaceCamera;
+        Host.Move(300, 400);
+        Host.Wait(0.1f);
+        Assert.Equal(Centered(300, 400, 18, 18), ScreenRect("Crosshair"));
     }
 
     [Fact]
     public void Crosshair_ConfigApplied_ClampsSize_AndConditionalModeHidesItOffZones()
     {
+        Load("Player", 0.1f);
+        Object.FindFirstObjectByType<CrosshairManager>().SetCrosshairSize(80);
+        Assert.Equal(80f, Object.FindFirstObjectByType<CrosshairManager>().crosshairSize);
+
         StartShootingLevel();
         CrosshairManager crosshair = Object.FindFirstObjectByType<CrosshairManager>();
         Assert.Equal(60f, crosshair.crosshairSize);
@@ -55,6 +68,10 @@ public class PlayerTests : GameTest
         Host.Move(1560, 540);
         Host.Wait(0.5f);
         Assert.Equal(1f, Get<CanvasGroup>("Crosshair").alpha);
+
+        crosshair.SetCrosshairSize(80);
+        Host.Wait(0.1f);
+        Assert.Equal(Centered(1560, 540, 80, 80), ScreenRect("Crosshair"));
     }
 
     [Fact]
@@ -95,6 +112,14 @@ public class PlayerTests : GameTest
         Host.Click(960, 100);
         Host.Wait(0.5f);
         Assert.Equal(1f, Get<CanvasGroup>("GunSprite").alpha);
+
+        Screen.SetResolution(960, 540, false);
+        Host.Move(480, 270);
+        Host.Wait(0.1f);
+        Assert.Equal(Centered(430, 240, 80, 50), ScreenRect("GunSprite"));
+        Get<Canvas>("Canvas").renderMode = RenderMode.ScreenSpaceCamera;
+        Host.Wait(0.1f);
+        Assert.Equal(Centered(430, 240, 80, 50), ScreenRect("GunSprite"));
     }
 
     [Fact]
@@ -151,14 +176,14 @@ public class PlayerTests : GameTest
         Host.Wait(0.1f);
         Assert.Equal(0.125f, Camera.main.rect.x, 3);
         Assert.Equal(0.75f, Camera.main.rect.width, 3);
-        Assert.NotNull(GameObject.Find("LeftBand"));
-        Assert.NotNull(GameObject.Find("RightBand"));
+        Assert.Equal(new Rect(0, 0, 320, 1080), ScreenRect("LeftBand"));
+        Assert.Equal(new Rect(2240, 0, 320, 1080), ScreenRect("RightBand"));
 
-        Screen.SetResolution(1920, 1440, false);
+        Screen.SetResolution(960, 720, false);
         Host.Wait(0.1f);
         Assert.Equal(0.125f, Camera.main.rect.y, 3);
         Assert.Equal(0.75f, Camera.main.rect.height, 3);
-        Assert.NotNull(GameObject.Find("TopBand"));
+        Assert.Equal(new Rect(0, 630, 960, 90), ScreenRect("TopBand"));
         Assert.Null(GameObject.Find("LeftBand"));
     }
 }

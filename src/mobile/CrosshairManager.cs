@@ -6,8 +6,8 @@ public class CrosshairManager : MonoBehaviour
 {
     [Header("Configuration du Viseur")]
     public float crosshairSize = 50f;
-    public float minSize = 0.5f;
-    public float maxSize = 3f;
+    public float minSize = 20f;
+    public float maxSize = 100f;
     
     [Header("Configuration États Visuels")]
     [Tooltip("Taille du viseur quand on survole une zone cible (multiplier de crosshairSize)")]
@@ -428,8 +428,8 @@ public class CrosshairManager : MonoBehaviour
         
         if (parentCanvas.renderMode == RenderMode.ScreenSpaceOverlay)
         {
-            // Canvas Overlay : conversion directe vers coordonnées UI
-            localPoint = inputPosition;
+            // Canvas Overlay : pixels écran convertis en unités du Canvas
+            localPoint = inputPosition / parentCanvas.scaleFactor;
         }
         else
         {
@@ -440,6 +440,7 @@ public class CrosshairManager : MonoBehaviour
                 parentCanvas.worldCamera,
                 out localPoint
             );
+            localPoint -= parentCanvas.GetComponent<RectTransform>().rect.min; // Point relatif au pivot → relatif à l'ancre en bas à gauche
         }
         
         // Appliquer la position au viseur
@@ -478,6 +479,13 @@ public class CrosshairManager : MonoBehaviour
                 error = errorMsg;
             }
         );
+        
+        // Libérer le sprite précédent et sa texture avant de les remplacer
+        if (crosshairImage.sprite != null)
+        {
+            Destroy(crosshairImage.sprite.texture);
+            Destroy(crosshairImage.sprite);
+        }
         
         if (success && texture != null)
         {
@@ -524,8 +532,9 @@ public class CrosshairManager : MonoBehaviour
         if (crosshairRect != null && originalSize != Vector2.zero)
         {
             // Calculer le facteur d'échelle pour garder les proportions
-            float scaleFactor = crosshairSize / 50f; // 50f = taille par défaut
-            Vector2 newSize = originalSize * scaleFactor * currentSizeMultiplier;
+            float scaleFactor = crosshairSize / originalSize.y; // Taille voulue / hauteur de la taille de base
+            originalSize *= scaleFactor; // La taille de base suit crosshairSize (reprise à chaque frame)
+            Vector2 newSize = originalSize * currentSizeMultiplier;
             crosshairRect.sizeDelta = newSize;
             
             Debug.Log($"Crosshair redimensionné: {newSize} (échelle: {scaleFactor:F2}, multiplier: {currentSizeMultiplier:F2})");
@@ -721,12 +730,16 @@ public class CrosshairManager : MonoBehaviour
         Cursor.visible = true;
     }
     
-    // Restaurer le curseur quand l'application perd le focus
+    // Restaurer le curseur quand l'application perd le focus, le masquer à nouveau au retour en jeu
     private void OnApplicationFocus(bool hasFocus)
     {
         if (!hasFocus)
         {
             Cursor.visible = true;
+        }
+        else if (crosshairInstance != null && hideSystemCursorDuringGame && !feedbackPanelActive)
+        {
+            Cursor.visible = false;
         }
     }
     

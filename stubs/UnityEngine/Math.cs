@@ -21,6 +21,7 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
         // Approximate equality, as the engine does for vectors.
         public static bool operator ==(Vector2 a, Vector2 b)
@@ -150,6 +151,7 @@ namespace UnityEngine
             this.height = height;
         }
 
+        public Vector2 min => new Vector2(x, y);
         public float xMin => x;
         public float xMax => x + width;
         public float yMin => y;

@@ -112,6 +112,9 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public Camera worldCamera { get; set; }
 
+        // Canvas units to screen pixels, as set by this canvas's CanvasScaler.
+        public float scaleFactor => ((RectTransform)transform).CanvasFactor();
+
         public static void ForceUpdateCanvases() => Engine.LayoutPass();
     }
 

@@ -191,7 +191,7 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
         if (isVertical)
         {
             // Bandes verticales (pillarbox - gauche et droite)
-            float bandWidth = cam.rect.x * Screen.width; // Largeur de chaque bande
+            float bandWidth = cam.rect.x * parent.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution.x; // Largeur de chaque bande, en unités du Canvas (sa largeur est celle de référence)
             
             if (isTop) // Gauche
             {
@@ -199,7 +199,7 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
                 rect.anchorMax = new Vector2(0, 1);
                 rect.pivot = new Vector2(0, 0.5f);
                 rect.anchoredPosition = Vector2.zero;
-                rect.sizeDelta = new Vector2(bandWidth, 0); // Largeur pixels, hauteur remplit l'écran
+                rect.sizeDelta = new Vector2(bandWidth, 0); // Largeur en unités du Canvas, hauteur remplit l'écran
             }
             else // Droite
             {
@@ -207,13 +207,13 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
                 rect.anchorMax = new Vector2(1, 1);
                 rect.pivot = new Vector2(1, 0.5f);
                 rect.anchoredPosition = Vector2.zero;
-                rect.sizeDelta = new Vector2(bandWidth, 0); // Largeur pixels, hauteur remplit l'écran
+                rect.sizeDelta = new Vector2(bandWidth, 0); // Largeur en unités du Canvas, hauteur remplit l'écran
             }
         }
         else
         {
             // Bandes horizontales (letterbox - haut et bas)
-            float bandHeight = cam.rect.y * Screen.height; // Hauteur de chaque bande
+            float bandHeight = cam.rect.y * Screen.height * parent.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution.x / Screen.width; // Hauteur de chaque bande, en unités du Canvas
             
             if (isTop) // Haut
             {

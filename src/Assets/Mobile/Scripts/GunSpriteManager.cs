@@ -179,7 +179,7 @@ Vector2 GetCurrentInputPosition()
         Vector2 finalPosition;
         if (parentCanvas.renderMode == RenderMode.ScreenSpaceOverlay)
         {
-            finalPosition = constrainedPosition;
+            finalPosition = constrainedPosition / parentCanvas.scaleFactor; // Pixels écran → unités du Canvas
         }
         else
         {
@@ -188,6 +188,7 @@ Vector2 GetCurrentInputPosition()
                 constrainedPosition,
                 parentCanvas.worldCamera,
                 out finalPosition);
+            finalPosition -= parentCanvas.GetComponent<RectTransform>().rect.min; // Point relatif au pivot → relatif à l'ancre en bas à gauche
         }
         
         // 5. Assigner directement la position (pas de smoothing)
@@ -358,6 +359,13 @@ Vector2 GetCurrentInputPosition()
                 error = errorMsg;
             }
         );
+        
+        // Libérer le sprite précédent et sa texture avant de les remplacer
+        if (gunImage.sprite != null)
+        {
+            Destroy(gunImage.sprite.texture);
+            Destroy(gunImage.sprite);
+        }
         
         if (success && texture != null)
         {
