@@ -72,7 +72,7 @@ public static class Host
     /// </summary>
     public static void Select(string objectName, int index)
     {
-        Find(objectName).GetComponent<TMP_Dropdown>().value = index;
+        Find<TMP_Dropdown>(objectName).value = index;
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ public static class Host
     /// </summary>
     public static void Toggle(string objectName)
     {
-        Toggle toggle = Find(objectName).GetComponent<Toggle>();
+        Toggle toggle = Find<Toggle>(objectName);
         toggle.isOn = !toggle.isOn;
     }
 
@@ -170,9 +170,18 @@ public static class Host
         control.Release();
     }
 
-    private static GameObject Find(string objectName)
+    /// <summary>
+    /// Composant d'un objet actif ; refusé si l'objet ou le composant manque
+    /// </summary>
+    private static T Find<T>(string objectName) where T : Component
     {
-        return GameObject.Find(objectName) ?? throw new ArgumentException($"Objet introuvable : {objectName}");
+        GameObject obj = GameObject.Find(objectName) ?? throw new ArgumentException($"Objet introuvable : {objectName}");
+        T component = obj.GetComponent<T>();
+        if (component == null)
+        {
+            throw new ArgumentException($"{objectName} n'a pas de {typeof(T).Name}");
+        }
+        return component;
     }
 
     private static string Invariant(FormattableString text)

@@ -38,6 +38,12 @@ public class LevelTests : GameTest
         LevelData level = Assert.Single(levels.GetAllLevels());
         Assert.Equal("Demo Shooting (Fallback)", level.title);
         Assert.Equal("https://assets.example/demo_assets/json/quete01_shooting_smouth.json", levels.GetLevelConfigUrl(level));
+
+        bool raised = false;
+        levels.OnConfigurationLoaded += () => raised = true;
+        levels.ReloadConfiguration(true);
+        Host.Wait(1f);
+        Assert.True(raised);
     }
 
     [Fact]
@@ -70,6 +76,9 @@ public class LevelTests : GameTest
         Assert.Equal("https://assets.example/demo_assets/thumbnails/quete01_shooting_smouth.jpg", levels.GetLevelThumbnailUrl(shooting));
         Assert.Equal("https://cfg.example/x.json", levels.GetLevelConfigUrl(explicitUrls));
         Assert.Equal("https://img.example/x.png", levels.GetLevelThumbnailUrl(explicitUrls));
+
+        Application.streamingAssetsPath = "jar:file:///data/app/jeu.apk!/assets";
+        Assert.Equal("jar:file:///data/app/jeu.apk!/assets/json/quete01_shooting_smouth.json", levels.GetLevelConfigUrl(shooting));
     }
 
     [Fact]

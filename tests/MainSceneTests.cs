@@ -1,6 +1,7 @@
 using System.IO;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -25,6 +26,34 @@ public class MainSceneTests : GameTest
         Assert.Equal("Map", ActiveScene);
         Assert.Equal("map_Q0J1", PlayerPrefs.GetString("CurrentMapId", ""));
         Assert.Null(GameObject.Find("LoadingText"));
+        Assert.Single(Logs, message => message.Contains("CurrentMapId sauvegardé"));
+    }
+
+    [Fact]
+    public void MainScene_ReadsStreamingAssetsGivenAsAUrl_AndHidesTheLoadingScreenWhenItsConfigIsMissing()
+    {
+        Application.streamingAssetsPath = FileUrl(Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets"));
+        Load("Main", 2f);
+        Assert.Equal(2, All<MainSceneMapEntryData>().Length);
+
+        File.Delete(Path.Combine(CopyAssets(), "json", "main-config.json"));
+        Load("Main", 2f);
+        Assert.Contains(Errors, e => e.Contains("[MainSceneManager] Erreur chargement config"));
+        Assert.Null(GameObject.Find("LoadingText"));
+    }
+
+    [Fact]
+    public void MainScene_EventSystemAddedAfterIt_KeepsItsObjectWithTheInputSystemModule()
+    {
+        new GameObject("MainSceneManager").AddComponent<MainSceneManager>();
+        GameObject eventSystem = new GameObject("EventSystem");
+        eventSystem.AddComponent<EventSystem>();
+        eventSystem.AddComponent<StandaloneInputModule>();
+
+        Host.Wait(0.1f);
+
+        Assert.NotNull(GameObject.Find("EventSystem"));
+        Assert.Null(eventSystem.GetComponent<StandaloneInputModule>());
     }
 
     [Fact]
@@ -79,6 +108,11 @@ public class MainSceneTests : GameTest
         Assert.Equal("Chargement de la carte...", Text("LoadingText"));
         Host.Wait(0.1f);
         Assert.Equal("Map", ActiveScene);
+        Assert.Null(GameObject.Find("LoadingText"));
+
+        UnifiedLoadingManager.LoadMapScene("Map");
+        Assert.NotNull(GameObject.Find("LoadingText"));
+        Host.Wait(0.1f);
         Assert.Null(GameObject.Find("LoadingText"));
     }
 

@@ -172,6 +172,27 @@ public class MenuTests : GameTest
         Assert.Equal("Nouveau titre", cards[1].titleText.text);
     }
 
+    [Fact]
+    public void Example_RefusesSelectOrToggleOnAnObjectWithoutThatControl()
+    {
+        TextWriter console = System.Console.Out;
+        StringWriter output = new StringWriter();
+        System.Console.SetIn(new StringReader("wait 2\nselect TitleText 1\ntoggle QuestFilter\nselect QuestFilter 2\nwait 0.1\n"));
+        System.Console.SetOut(output);
+        try
+        {
+            Program.Main(new[] { "menu" });
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+
+        Assert.Contains("Commande refusée (select TitleText 1)", output.ToString());
+        Assert.Contains("Commande refusée (toggle QuestFilter)", output.ToString());
+        Assert.Equal(new[] { CalculatorLevel, LockedLevel }, Levels());
+    }
+
     private static string[] Levels()
     {
         return All<LevelCard>().Select(card => card.GetLevelData().id).ToArray();

@@ -32,6 +32,7 @@ public class LevelCard : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
     private Vector3 originalScale;
     private bool isInteractable = true;
     private CanvasGroup canvasGroup;
+    private Sprite thumbnailSprite; // Miniature créée par la carte, libérée à sa destruction
 
     /// <summary>
     /// Initialisation Unity - appelée automatiquement
@@ -170,6 +171,7 @@ public class LevelCard : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
                     new Rect(0, 0, texture.width, texture.height), 
                     new Vector2(0.5f, 0.5f));
                 thumbnailImage.sprite = sprite;
+                thumbnailSprite = sprite;
                 
                 Debug.Log($"[LevelCard] ✅ Thumbnail chargé avec succès pour {levelData.title}");
             }
@@ -211,6 +213,7 @@ public class LevelCard : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
             new Rect(0, 0, 300, 200), 
             new Vector2(0.5f, 0.5f));
         thumbnailImage.sprite = fallbackSprite;
+        thumbnailSprite = fallbackSprite;
     }
 
     /// <summary>
@@ -505,5 +508,12 @@ private System.Collections.IEnumerator WaitForGeneralConfigThenLaunch(LevelData 
     {
         // Arrêter toutes les coroutines en cours
         StopAllCoroutines();
+        
+        // Libérer la miniature et sa texture
+        if (thumbnailSprite != null)
+        {
+            Destroy(thumbnailSprite.texture);
+            Destroy(thumbnailSprite);
+        }
     }
 }

@@ -235,6 +235,7 @@ public class LevelManager : MonoBehaviour
     configurationLoaded = true;
 
     DebugLogger.LogWarning("Configuration de fallback créée.", "LevelManager");
+    OnConfigurationLoaded?.Invoke();
 }
 
     /// <summary>
@@ -385,7 +386,7 @@ public class LevelManager : MonoBehaviour
         
         // Convertir le chemin pour l'URL Unity
         fullPath = fullPath.Replace("\\", "/");
-        constructedUrl = "file:///" + fullPath;
+        constructedUrl = fullPath.Contains("://") ? fullPath : "file:///" + fullPath; // Sur Android, le chemin est déjà une URL
         
         DebugLogger.Log($"URL config (convertie) pour {level.id}: {constructedUrl}", "LevelManager");
     }

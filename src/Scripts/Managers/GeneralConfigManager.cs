@@ -130,6 +130,6 @@ public class GeneralConfigManager : MonoBehaviour
 
         string relativePath = url.Substring(StreamingAssetsPrefix.Length);
         string fullPath = System.IO.Path.Combine(Application.streamingAssetsPath, relativePath);
-        return "file:///" + fullPath.Replace("\\", "/");
+        return fullPath.Contains("://") ? fullPath : "file:///" + fullPath.Replace("\\", "/"); // Sur Android, le chemin est déjà une URL
     }
 }

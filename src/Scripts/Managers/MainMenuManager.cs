@@ -253,7 +253,8 @@ public class MainMenuManager : MonoBehaviour{
             var rt = cardGO.GetComponent<RectTransform>();
             if (rt != null) rt.sizeDelta = cellSize;
 
-            var card = cardGO.GetComponent<LevelCard>() ?? cardGO.AddComponent<LevelCard>();
+            var card = cardGO.GetComponent<LevelCard>();
+            if (card == null) card = cardGO.AddComponent<LevelCard>();
             card.Initialize(level);
             levelCards.Add(card);
         }

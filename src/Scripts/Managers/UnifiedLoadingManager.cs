@@ -131,6 +131,9 @@ public class UnifiedLoadingManager : MonoBehaviour
 
     private IEnumerator HideWhenSceneLoaded(string sceneName)
     {
+        // La scène se charge à la frame suivante, même si elle porte le nom de la scène active
+        yield return null;
+
         while (SceneManager.GetActiveScene().name != sceneName)
         {
             yield return null;

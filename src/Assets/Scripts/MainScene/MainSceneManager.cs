@@ -27,6 +27,7 @@ public class MainSceneManager : MonoBehaviour
     private List<GameObject> mapEntrySprites = new List<GameObject>();
     private GameObject tooltipPanel; // Panel de tooltip
     private TMPro.TextMeshProUGUI tooltipText; // Texte du tooltip
+    private bool mapLoadRequested = false; // Un clic peut arriver par l'EventTrigger et par le clic manuel : charger la map une seule fois
 
     void Awake()
     {
@@ -112,7 +113,7 @@ public class MainSceneManager : MonoBehaviour
             if (module != null)
             {
                 module.enabled = false;
-                Object.Destroy(module.gameObject);
+                Object.Destroy(module);
             }
         }
         
@@ -170,7 +171,7 @@ public class MainSceneManager : MonoBehaviour
         {
             string localFileName = url.Replace("STREAMING_ASSETS/", "");
             string localPath = System.IO.Path.Combine(Application.streamingAssetsPath, localFileName);
-            url = "file:///" + localPath.Replace("\\", "/");
+            url = localPath.Contains("://") ? localPath : "file:///" + localPath.Replace("\\", "/"); // Sur Android, le chemin est déjà une URL
         }
 
         Debug.Log($"[MainSceneManager] Chargement config: {url}");
@@ -183,6 +184,7 @@ public class MainSceneManager : MonoBehaviour
             if (www.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError($"[MainSceneManager] Erreur chargement config: {www.error}");
+                UnifiedLoadingManager.HideLoadingAfterDelay(0f); // Ne pas laisser le joueur bloqué sur l'écran de chargement
                 yield break;
             }
 
@@ -383,8 +385,8 @@ public class MainSceneManager : MonoBehaviour
             if (scaleX == 0 || scaleY == 0 || float.IsInfinity(scaleX) || float.IsInfinity(scaleY))
             {
                 Debug.LogWarning($"[MainSceneManager] Scale invalide ({scaleX}, {scaleY}), utilisation du fallback");
-                scaleX = Screen.width / bgTexture.width;
-                scaleY = Screen.height / bgTexture.height;
+                scaleX = (float)Screen.width / bgTexture.width;
+                scaleY = (float)Screen.height / bgTexture.height;
             }
             
             Debug.Log($"[MainSceneManager] Scale calculé: {scaleX}x{scaleY}");
@@ -540,6 +542,12 @@ public class MainSceneManager : MonoBehaviour
             return;
         }
         
+        if (mapLoadRequested)
+        {
+            return;
+        }
+        mapLoadRequested = true;
+        
         // Sauvegarder l'ID de la map à charger
         PlayerPrefs.SetString("CurrentMapId", mapId);
         PlayerPrefs.Save();
@@ -602,7 +610,7 @@ public class MainSceneManager : MonoBehaviour
     /// </summary>
     private void HandleClickManual()
     {
-        if (Mouse.current == null)
+        if (Mouse.current == null && Touchscreen.current == null)
         {
             return;
         }
@@ -610,7 +618,7 @@ public class MainSceneManager : MonoBehaviour
         bool clicked = false;
         Vector2 clickPosition = Vector2.zero;
         
-        if (Mouse.current.leftButton.wasPressedThisFrame)
+        if (Mouse.current != null && Mouse.current.leftButton.wasPressedThisFrame)
         {
             clicked = true;
             clickPosition = Mouse.current.position.ReadValue();
