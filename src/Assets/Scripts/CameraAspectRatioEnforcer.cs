@@ -191,7 +191,7 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
         if (isVertical)
         {
             // Bandes verticales (pillarbox - gauche et droite)
-            float bandWidth = cam.rect.x * parent.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution.x; // Largeur de chaque bande, en unités du Canvas (sa largeur est celle de référence)
+            float bandWidth = cam.rect.x * Screen.width / parent.GetComponent<Canvas>().scaleFactor; // Largeur de chaque bande, pixels écran → unités du Canvas
             
             if (isTop) // Gauche
             {
@@ -213,7 +213,7 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
         else
         {
             // Bandes horizontales (letterbox - haut et bas)
-            float bandHeight = cam.rect.y * Screen.height * parent.GetComponent<UnityEngine.UI.CanvasScaler>().referenceResolution.x / Screen.width; // Hauteur de chaque bande, en unités du Canvas
+            float bandHeight = cam.rect.y * Screen.height / parent.GetComponent<Canvas>().scaleFactor; // Hauteur de chaque bande, pixels écran → unités du Canvas
             
             if (isTop) // Haut
             {
