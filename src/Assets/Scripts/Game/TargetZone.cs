@@ -46,8 +46,8 @@ public class TargetZone : MonoBehaviour
         }
 
         // === CALCUL COMPATIBLE MAC ===
-        float screenAspectRatio = (float)Screen.width / (float)Screen.height;
-        float referenceAspectRatio = (float)referenceWidth / (float)referenceHeight;
+        float screenAspectRatio = (float)Screen.width / Screen.height;
+        float referenceAspectRatio = (float)referenceWidth / referenceHeight;
         
         // Les boutons sont positionnés dans l'espace scalé
         // Donc on doit convertir les coordonnées écran vers l'espace scalé pour la détection
@@ -58,7 +58,7 @@ public class TargetZone : MonoBehaviour
         if (screenAspectRatio > referenceAspectRatio) 
         {
             // Écran plus large - ajout de pillarboxes sur les côtés
-            finalScale = (float)Screen.height / (float)referenceHeight;
+            finalScale = (float)Screen.height / referenceHeight;
             scaleX = scaleY = finalScale;
             
             float visibleWidth = referenceWidth * finalScale;
@@ -72,7 +72,7 @@ public class TargetZone : MonoBehaviour
         else if (screenAspectRatio < referenceAspectRatio)
         {
             // Écran plus haut - ajout de letterboxes en haut/bas
-            finalScale = (float)Screen.width / (float)referenceWidth;
+            finalScale = (float)Screen.width / referenceWidth;
             scaleX = scaleY = finalScale;
             
             float visibleHeight = referenceHeight * finalScale;
@@ -86,8 +86,8 @@ public class TargetZone : MonoBehaviour
         else
         {
             // Ratios identiques
-            scaleX = (float)Screen.width / (float)referenceWidth;
-            scaleY = (float)Screen.height / (float)referenceHeight;
+            scaleX = (float)Screen.width / referenceWidth;
+            scaleY = (float)Screen.height / referenceHeight;
             
             if (isMac)
             {
