@@ -53,11 +53,11 @@ public class CrosshairManager : MonoBehaviour
     private float currentSizeMultiplier = 1f;
     private bool feedbackPanelActive = false;
     
-    // NOUVEAU : Gestion directe des inputs
+    // Gestion directe des inputs
     private Mouse mouse;
     private Touchscreen touchscreen;
     
-    // NOUVEAU : Référence directe au GameManager
+    // Référence directe au GameManager
     [Header("References")]
     public GameManager gameManagerReference;
     private GameManager gameManager;    
@@ -150,10 +150,10 @@ public class CrosshairManager : MonoBehaviour
         
         // Ajuster la visibilité et la taille du viseur selon le mode configuré
         UpdateCrosshairVisibility();
-        UpdateCrosshairSize(); // Nouvelle fonction pour la transition de taille
+        UpdateCrosshairSize(); // Transition de taille
     }
 
-    // NOUVELLE FONCTION : Récupérer la position actuelle de l'input
+    // Récupérer la position actuelle de l'input
     private Vector2 GetCurrentInputPosition()
     {
         if (mouse != null)
@@ -273,7 +273,7 @@ public class CrosshairManager : MonoBehaviour
         }
     }
 
-    // NOUVELLE FONCTION : Détection via position d'input directe
+    // Détection via position d'input directe
     private void DetectTargetZoneHover()
     {
         Vector2 inputPosition = GetCurrentInputPosition();
@@ -308,12 +308,12 @@ public class CrosshairManager : MonoBehaviour
         }
     }
 
-    // Gestion des changements d'état du survol (NOUVEAU MODE DOUBLE ÉTAT)
+    // Gestion des changements d'état du survol (mode double état)
     private void OnTargetZoneHoverChanged(bool overTargetZone)
     {
         if (alwaysShowCrosshair)
         {
-            // NOUVEAU MODE : Double état sur target/hors target
+            // Mode double état : sur target/hors target
             crosshairShouldBeVisible = true;
             
             if (overTargetZone)
@@ -329,7 +329,7 @@ public class CrosshairManager : MonoBehaviour
         }
         else
         {
-            // ANCIEN MODE : Conditionnel (affiché/masqué)
+            // Mode conditionnel (affiché/masqué)
             crosshairShouldBeVisible = overTargetZone;
             targetAlpha = crosshairShouldBeVisible ? onTargetAlpha : 0f;
             targetSizeMultiplier = onTargetSizeMultiplier;
@@ -360,7 +360,7 @@ public class CrosshairManager : MonoBehaviour
         }
     }
 
-    // NOUVEAU : Mise à jour progressive de l'opacité du viseur
+    // Mise à jour progressive de l'opacité du viseur
     private void UpdateCrosshairVisibility()
     {
         if (crosshairCanvasGroup == null || gameManager == null) return;
@@ -385,7 +385,7 @@ public class CrosshairManager : MonoBehaviour
         }
     }
 
-    // NOUVEAU : Mise à jour progressive de la taille du viseur
+    // Mise à jour progressive de la taille du viseur
     private void UpdateCrosshairSize()
     {
         if (crosshairRect == null || originalSize == Vector2.zero) return;
@@ -417,7 +417,7 @@ public class CrosshairManager : MonoBehaviour
         }
     }
 
-    // FONCTION MODIFIÉE : Position basée sur l'input actuel
+    // Position basée sur l'input actuel
     private void UpdateCrosshairPosition()
     {
         // Utiliser l'input actuel (mouse ou touch)
@@ -447,7 +447,7 @@ public class CrosshairManager : MonoBehaviour
         crosshairRect.anchoredPosition = localPoint;
     }
 
-    // NOUVEAU: Charger un sprite de viseur depuis une URL
+    // Charger un sprite de viseur depuis une URL
     public void LoadCrosshairFromURL(string url)
     {
         if (crosshairImage == null)
@@ -624,7 +624,7 @@ public class CrosshairManager : MonoBehaviour
         sizeTransitionSpeed = speed;
     }
     
-    // NOUVEAU : Configuration en temps réel des multiplieurs
+    // Configuration en temps réel des multiplieurs
     public void SetSizeMultipliers(float onTarget, float offTarget)
     {
         onTargetSizeMultiplier = onTarget;
@@ -743,7 +743,7 @@ public class CrosshairManager : MonoBehaviour
         }
     }
     
-    // NOUVELLE MÉTHODE : Appliquer la configuration dynamique
+    // Appliquer la configuration dynamique
     public void ApplyCrosshairConfig(CrosshairConfig config)
     {
         if (config == null)
@@ -759,18 +759,18 @@ public class CrosshairManager : MonoBehaviour
         maxSize = config.maxSize;
         SetCrosshairSize(config.defaultSize);
         
-        // NOUVEAU : Configuration du mode - utiliser la vraie propriété avec fallback sécurisé
+        // Configuration du mode - utiliser la vraie propriété avec fallback sécurisé
         System.Type configType = config.GetType();
         
         bool alwaysShow = GetFieldValue<bool>(config, configType, "alwaysShowCrosshair", true);
         SetAlwaysShowCrosshair(alwaysShow);
         
-        // NOUVEAU : Configuration des multiplieurs
+        // Configuration des multiplieurs
         float onTargetSize = GetFieldValue<float>(config, configType, "onTargetSizeMultiplier", 1f);
         float offTargetSize = GetFieldValue<float>(config, configType, "offTargetSizeMultiplier", 0.5f);
         SetSizeMultipliers(onTargetSize, offTargetSize);
         
-        // NOUVEAU : Configuration des alphas
+        // Configuration des alphas
         float onTargetAlpha = GetFieldValue<float>(config, configType, "onTargetAlpha", 1f);
         float offTargetAlpha = GetFieldValue<float>(config, configType, "offTargetAlpha", 0.6f);
         SetAlphaValues(onTargetAlpha, offTargetAlpha);
@@ -793,7 +793,7 @@ public class CrosshairManager : MonoBehaviour
         Debug.Log($"=== FIN APPLICATION CONFIG ===");
     }
 
-    // MÉTHODE : Helper avec reflection ULTRA-sécurisée
+    // Lecture d'un champ par réflexion, valeur par défaut s'il manque ou est illisible
     private T GetFieldValue<T>(object obj, System.Type objType, string fieldName, T defaultValue)
     {
         try

@@ -239,7 +239,7 @@ public class LevelManager : MonoBehaviour
 }
 
     /// <summary>
-    /// Lance un niveau par son ID - VERSION UNIFIÉE
+    /// Lance un niveau par son ID
     /// </summary>
     public void LoadLevel(string levelId)
 {

@@ -433,7 +433,7 @@ public class MainSceneManager : MonoBehaviour
             entryRect.anchorMax = Vector2.zero;
             entryRect.pivot = new Vector2(0.5f, 0.5f);
             
-            // SYSTÈME SIMPLIFIÉ : Utiliser le scale déjà calculé
+            // Utiliser le scale déjà calculé
             Vector2 scaledPosition = new Vector2(entry.position.x * scaleX, entry.position.y * scaleY);
             Vector2 scaledSize = new Vector2(entry.size.x * scaleX, entry.size.y * scaleY);
 
