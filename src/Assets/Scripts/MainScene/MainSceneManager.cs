@@ -632,7 +632,6 @@ public class MainSceneManager : MonoBehaviour
         
         if (clicked)
         {
-            int checkedCount = 0;
             foreach (var icon in mapEntrySprites)
             {
                 if (icon != null && icon.activeInHierarchy)
@@ -640,10 +639,6 @@ public class MainSceneManager : MonoBehaviour
                     RectTransform rect = icon.GetComponent<RectTransform>();
                     if (rect != null)
                     {
-                        // Calculer les bounds dans l'espace de l'écran
-                        Vector3[] worldCorners = new Vector3[4];
-                        rect.GetWorldCorners(worldCorners);
-                        
                         // Vérifier si le clic est dans la bounds
                         if (RectTransformUtility.RectangleContainsScreenPoint(rect, clickPosition, null))
                         {
@@ -657,7 +652,6 @@ public class MainSceneManager : MonoBehaviour
                         }
                     }
                 }
-                checkedCount++;
             }
         }
     }
