@@ -8,6 +8,6 @@ public class ForceTransparentCamera : MonoBehaviour
         if (cam == null) return;
 
         cam.clearFlags = CameraClearFlags.SolidColor;
-        cam.backgroundColor = new Color(0f, 0f, 0f, 0f); // alpha=0
+        cam.backgroundColor = Color.clear; // alpha=0
     }
 }

@@ -282,7 +282,7 @@ public class LevelCard : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
             case "calculator":
                 return new Color(0.2f, 0.6f, 0.8f, 1f);
             default:
-                return new Color(0.5f, 0.5f, 0.5f, 1f);
+                return Color.gray;
         }
     }
 

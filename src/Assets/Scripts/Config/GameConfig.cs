@@ -163,7 +163,7 @@ public class LEDConfig
     
     [Header("Style des LEDs")]
     public bool useCustomSprites = true;
-    public Color defaultOffColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+    public Color defaultOffColor = Color.gray;
     public Color defaultGreenColor = Color.green;
     public Color defaultRedColor = Color.red;
     
