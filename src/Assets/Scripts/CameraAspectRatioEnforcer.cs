@@ -179,9 +179,9 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
     /// </summary>
     /// <param name="parent">Transform parent</param>
     /// <param name="name">Nom de la bande</param>
-    /// <param name="isTop">True pour gauche/haut, False pour droite/bas</param>
+    /// <param name="isTopOrLeft">True pour gauche/haut, False pour droite/bas</param>
     /// <param name="isVertical">True pour bandes verticales (gauche/droite), False pour horizontales (haut/bas)</param>
-    void CreateBand(Transform parent, string name, bool isTop, bool isVertical = false)
+    void CreateBand(Transform parent, string name, bool isTopOrLeft, bool isVertical = false)
     {
         GameObject bandObj = new GameObject(name);
         bandObj.transform.SetParent(parent, false);
@@ -193,7 +193,7 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
             // Bandes verticales (pillarbox - gauche et droite)
             float bandWidth = cam.rect.x * Screen.width / parent.GetComponent<Canvas>().scaleFactor; // Largeur de chaque bande, pixels écran → unités du Canvas
             
-            if (isTop) // Gauche
+            if (isTopOrLeft) // Gauche
             {
                 rect.anchorMin = new Vector2(0, 0);
                 rect.anchorMax = new Vector2(0, 1);
@@ -215,7 +215,7 @@ public class CameraAspectRatioEnforcer : MonoBehaviour
             // Bandes horizontales (letterbox - haut et bas)
             float bandHeight = cam.rect.y * Screen.height / parent.GetComponent<Canvas>().scaleFactor; // Hauteur de chaque bande, pixels écran → unités du Canvas
             
-            if (isTop) // Haut
+            if (isTopOrLeft) // Haut
             {
                 rect.anchorMin = new Vector2(0, 1);
                 rect.anchorMax = new Vector2(1, 1);
